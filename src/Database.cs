@@ -23,8 +23,8 @@ namespace QrDisplayAndroidFileTray
         {
             // Both values are built once, on first use of the class, from the folder the
             // executable was started from.
-            connectionString = "CONNECTION_STRING_PREFIX" + System.Windows.Forms.Application.StartupPath + "CONNECTION_STRING_SUFFIX";
-            file = System.Windows.Forms.Application.StartupPath + "DATA_FILE_NAME";
+            connectionString = "Data Source=" + System.Windows.Forms.Application.StartupPath + "\\QrGeneratorParameter.sqlite";
+            file = System.Windows.Forms.Application.StartupPath + "\\QrGeneratorParameter.sqlite";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

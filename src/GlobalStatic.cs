@@ -18,6 +18,10 @@ namespace QrDisplayAndroidFileTray
         public static int port = 8080;
         public static bool autoStart = true;
         public static string mtpLocation = "";
+        public static string propertyNameName = "Name";
+        public static string propertyNameValue = "Value";
+        public static string propertyNameAutoStart = "autostart";
+        public static string autoStartActiveID = "1";
         public static Form1 form1 = new Form1();
         // Reads startup values from Database
         public static void ReadParam()

@@ -69,10 +69,10 @@ namespace QrDisplayAndroidFileTray
         }
 
         /// <summary>
-        /// Flips the startup option in memory and on the check mark, then queries the StartupTask
-        /// table. The value passed is "NULL" when turning the option off, and the active ID when
-        /// turning it on. A result of 1 or more selects the group-policy message; otherwise the
-        /// database message is shown.
+        /// Flips the startup option in memory and on the check mark, then updates the StartupTask
+        /// row. The value written is "NULL" when turning the option off, and the active ID when
+        /// turning it on. A result of 1 or more (the row was updated) selects the group-policy
+        /// message; otherwise the database message is shown.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AutoStartMenuItem_Click(object sender, EventArgs e)
@@ -83,7 +83,7 @@ namespace QrDisplayAndroidFileTray
                 {
                     GlobalStatic.autoStart = false;
                     autoStartMenuItem.Checked = false;
-                    if (Database.Select1("StartupTask", GlobalStatic.propertyNameAutoStart, "NULL") >= 1)
+                    if (Database.Select1("Update StartupTask set Value = @s3 where Name = @s2", GlobalStatic.propertyNameAutoStart, "NULL") >= 1)
                     {
                         MessageBox.Show("This option is controlled by group policy which will be applied soon!.");
                     }
@@ -96,7 +96,7 @@ namespace QrDisplayAndroidFileTray
                 {
                     GlobalStatic.autoStart = true;
                     autoStartMenuItem.Checked = true;
-                    if (Database.Select1("StartupTask", GlobalStatic.propertyNameAutoStart, GlobalStatic.autoStartActiveID.ToString()) >= 1)
+                    if (Database.Select1("Update StartupTask set Value = @s3 where Name = @s2", GlobalStatic.propertyNameAutoStart, GlobalStatic.autoStartActiveID.ToString()) >= 1)
                     {
                         MessageBox.Show("This option is controlled by group policy which will be applied soon!.");
                     }
@@ -201,7 +201,7 @@ namespace QrDisplayAndroidFileTray
             try
             {
                 System.Data.DataTable dt = new DataTable();
-                dt = Database.Select("Dqr_Setting");
+                dt = Database.Select("Select * From Dqr_Setting");
                 // If no row matches, the "NULL" sentinel is kept. After lowercasing it becomes
                 // "null", and the check mark is set only if that equals autoStartActiveID.
                 string registerStatus = "NULL";
@@ -311,7 +311,7 @@ namespace QrDisplayAndroidFileTray
             try
             {
                 System.Data.DataTable dt = new DataTable();
-                dt = Database.Select("Dqr_Setting");
+                dt = Database.Select("Select * From Dqr_Setting");
                 string registerStatus = "NULL";
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
