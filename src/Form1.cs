@@ -31,8 +31,9 @@ namespace QrDisplayAndroidFileTray
                 MessageBox.Show("The port must be a whole number.");
                 return;
             }
-            Database.Select11("Update DeviceSettings set Value = @s3 where Name = @s2", "port", port.ToString());
-            Database.Select11("Update DeviceSettings set Value = @s3 where Name = @s2", "mtplocation", mtpLocationTextBox.Text.Trim());
+            string updateDeviceSetting = "Update DeviceSettings set Value = @s3 where Name = @s2";
+            Database.Select11(updateDeviceSetting, "port", port.ToString());
+            Database.Select11(updateDeviceSetting, "mtplocation", mtpLocationTextBox.Text.Trim());
             GlobalStatic.myHttpListener.Stop(false);
             GlobalStatic.ReadParam();
             Close();
