@@ -265,19 +265,19 @@ namespace QrDisplayAndroidFileTray
 
             try
             {
-                Select11("Update Parameter0106 set Status = @p2 where Name = @p3", "G", "APPValidityDays");                 
+                Select11("Update Parameter0106 set Status = @s2 where Name = @s3", "G", "APPValidityDays");                 
             }
             catch { }
 
             try
             {
-                Select11("Update Parameter0106 set Status = @p2 where Name = @p3", "IgnoredAppName", "Facebook,Youtube,Pa Vision,Facebook Messenger,Speedtest by Ookla,face api,Facebook Messenger Garena,Online Speed Test,Speed Test,Meter - Net Speed Monitor,Speedcheck,Youtube Music,Downloader for youtube music player,Downloader youtube playlist music player,Speedy Internet: Net Speed Meter & Speed Test"); 
+                Select11("Update Parameter0106 set Status = @s3 where Name = @s2", "IgnoredAppName", "Facebook,Youtube,Pa Vision,Facebook Messenger,Speedtest by Ookla,face api,Facebook Messenger Garena,Online Speed Test,Speed Test,Meter - Net Speed Monitor,Speedcheck,Youtube Music,Downloader for youtube music player,Downloader youtube playlist music player,Speedy Internet: Net Speed Meter & Speed Test"); 
             }
             catch { }
 
             try
             {
-                Select11("Update Parameter0106 set Status = @p2 where Name = @p3", "SearchFileText", "");
+                Select11("Update Parameter0106 set Status = @s3 where Name = @s2", "SearchFileText", "");
             }
             catch { }
         }

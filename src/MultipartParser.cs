@@ -58,16 +58,16 @@ namespace QrDisplayAndroidFileTray
                     if (nextBoundaryStartIndex == -1)
                         nextBoundaryStartIndex = input.Length;
 
-                    var contentDispositionIndex = IndexOf(input, Encoding.UTF8.GetBytes("Content-Disposition"), boundaryIndex);
-                    if (contentDispositionIndex == -1)
+                    var headerEndIndex = IndexOf(input, Encoding.UTF8.GetBytes("\r\n\r\n"), boundaryIndex);
+                    if (headerEndIndex == -1)
                         break;
 
-                    string header = Encoding.UTF8.GetString(input, boundaryIndex + boundaryBytes.Length, contentDispositionIndex - boundaryIndex - boundaryBytes.Length);
+                    string header = Encoding.UTF8.GetString(input, boundaryIndex + boundaryBytes.Length, headerEndIndex - boundaryIndex - boundaryBytes.Length);
 
-                    var contentType = header.IndexOf("Content-Type");
-                    if (contentType == -1)
+                    var contentDisposition = header.IndexOf("Content-Disposition");
+                    if (contentDisposition == -1)
                         continue;
-                    var nameStart = header.IndexOf("name=", contentType);
+                    var nameStart = header.IndexOf("name=", contentDisposition);
                     if (nameStart == -1)
                         continue;
                     nameStart += 6; // name=" 
@@ -77,7 +77,7 @@ namespace QrDisplayAndroidFileTray
                     string name = header.Substring(nameStart, nameEnd - nameStart);
 
                     //Is it a file?
-                    var filenameStart = header.IndexOf("filename=", contentType);
+                    var filenameStart = header.IndexOf("filename=", contentDisposition);
                     if (filenameStart != -1)
                     { 
                         filenameStart += 10; // filename" 
@@ -86,14 +86,14 @@ namespace QrDisplayAndroidFileTray
                             continue;
                         string filename = header.Substring(filenameStart, filenameEnd - filenameStart);
 
-                        int startIndexFile = contentDispositionIndex + 4;
+                        int startIndexFile = headerEndIndex + 4;
                         byte[] fileData = new byte[nextBoundaryStartIndex - 4/*lines*/ - startIndexFile + 2/*the end*/];
                         Array.Copy(input, startIndexFile, fileData, 0, fileData.Length);
                         this.Files.Add(name, new FileParameter(filename, fileData));
                     }
                     else //parameter
                     {
-                        int startIndexFile = contentDispositionIndex + 4;
+                        int startIndexFile = headerEndIndex + 4;
                         int endIndexFile = nextBoundaryStartIndex - 2;
 
                         string paramValue = Encoding.UTF8.GetString(input, startIndexFile, endIndexFile - startIndexFile);

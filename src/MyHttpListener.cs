@@ -98,7 +98,7 @@ namespace QrDisplayAndroidFileTray
                                 System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
 
                                 string request = context.Request.Url.ToString();
-                                request.Replace("%7E", "/").Replace("~", "/");
+                                request = request.Replace("%7E", "/").Replace("~", "/");
                                 string page = "";
                                 page = new Uri(request).AbsolutePath.TrimStart('/');
 
