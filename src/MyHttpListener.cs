@@ -41,7 +41,7 @@ namespace QrDisplayAndroidFileTray
                 prefixes[0] = "http://*:" + GlobalStatic.port + "/";  //prefix for requests coming from anywhere
                 for (int i = 0; i < prefixes.Length; i++)
                 {
-                    _listener.Prefixes.Add(prefixes[0].ToString().Trim());
+                    _listener.Prefixes.Add(prefixes[0].Trim());
                 }
                 _listener.Start();
 
@@ -90,26 +90,11 @@ namespace QrDisplayAndroidFileTray
                                 {
                                     return;
                                 }
-                                if (context == null)
-                                {
-                                    return;
-                                }
-
-                                System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
 
                                 string request = context.Request.Url.ToString();
                                 request = request.Replace("%7E", "/").Replace("~", "/");
-                                string page = "";
-                                page = new Uri(request).AbsolutePath.TrimStart('/');
+                                string page = new Uri(request).AbsolutePath.TrimStart('/');
 
-                                Random ran = new Random();
-                                int someRandomID = ran.Next(1000, 10000);
-                                int someRandomIDtwo = ran.Next(2000, 20000);
-
-                                string userId = "user".ToLower();
-                                string taskId = "taskid".ToLower();
-                                string commandId = "commandid".ToLower();
-                                string reportingGroupId = "reportinggroupid".ToLower();
                                 string responseString = "";
 
                                 //Serve 404 page
@@ -128,7 +113,7 @@ namespace QrDisplayAndroidFileTray
                                     context.Response.OutputStream.Close();
                                     return;
                                 }
-                                else if (page.ToLower().Trim() == "ping".ToLower().Trim())
+                                else if (page.ToLower().Trim() == "ping")
                                 {
                                     responseString = JsonConvert.SerializeObject(new ApiResponseModel { status = true, message = "success" }, Formatting.Indented);
                                     byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
@@ -143,7 +128,7 @@ namespace QrDisplayAndroidFileTray
                                     context.Response.OutputStream.Close();
                                     return;
                                 }
-                                else if (page.ToLower().Trim() == "displayqr".ToLower().Trim())
+                                else if (page.ToLower().Trim() == "displayqr")
                                 {
                                     if (context.Request.HttpMethod == "POST")
                                     {
