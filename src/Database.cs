@@ -192,7 +192,7 @@ namespace QrDisplayAndroidFileTray
 
                     // s2 is lowercased before binding, so it only matches values stored in
                     // lowercase.
-                    cmd.Parameters.Add("@s2", System.Data.DbType.String).Value = s2.ToString().ToLower();
+                    cmd.Parameters.Add("@s2", System.Data.DbType.String).Value = s2.ToLower();
                     cmd.Parameters.Add("@s3", System.Data.DbType.String).Value = s3.ToString();
 
                     result = cmd.ExecuteNonQuery();

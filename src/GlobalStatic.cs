@@ -29,13 +29,12 @@ namespace QrDisplayAndroidFileTray
             try
             {
                 string portstr = "";
-                DataTable dt = new DataTable();
-                dt = Database.Select("Select * From DeviceSettings;");
+                DataTable dt = Database.Select("Select * From DeviceSettings;");
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     try
                     {
-                        if (dt.Rows[i][1].ToString().Trim().ToLower() == "autostart".ToString().Trim().ToLower())
+                        if (dt.Rows[i][1].ToString().Trim().ToLower() == "autostart")
                         {
                             try
                             {
@@ -46,11 +45,11 @@ namespace QrDisplayAndroidFileTray
                                 autoStart = true;
                             }
                         }
-                        else if (dt.Rows[i][1].ToString().Trim().ToLower() == "port".ToString().Trim().ToLower())
+                        else if (dt.Rows[i][1].ToString().Trim().ToLower() == "port")
                         {
                             portstr = dt.Rows[i][2].ToString().Trim();
                         }
-                        else if(dt.Rows[i][1].ToString().Trim().ToLower() == "mtplocation".ToString().Trim().ToLower())
+                        else if(dt.Rows[i][1].ToString().Trim().ToLower() == "mtplocation")
                         {
                             mtpLocation = dt.Rows[i][2].ToString().Trim();
                         }
@@ -61,7 +60,7 @@ namespace QrDisplayAndroidFileTray
                 int pt;
                 if (int.TryParse(portstr, out pt))
                 {
-                    port = Convert.ToInt32(portstr);
+                    port = pt;
                     myHttpListener.Start(true);
                 }
             }

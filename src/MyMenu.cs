@@ -96,7 +96,7 @@ namespace QrDisplayAndroidFileTray
                 {
                     GlobalStatic.autoStart = true;
                     autoStartMenuItem.Checked = true;
-                    if (Database.Select1("Update StartupTask set Value = @s3 where Name = @s2", GlobalStatic.propertyNameAutoStart, GlobalStatic.autoStartActiveID.ToString()) >= 1)
+                    if (Database.Select1("Update StartupTask set Value = @s3 where Name = @s2", GlobalStatic.propertyNameAutoStart, GlobalStatic.autoStartActiveID) >= 1)
                     {
                         MessageBox.Show("This option is controlled by group policy which will be applied soon!.");
                     }
@@ -200,8 +200,7 @@ namespace QrDisplayAndroidFileTray
             // lowercasing. If several rows match, the last one wins. A row that throws is skipped.
             try
             {
-                System.Data.DataTable dt = new DataTable();
-                dt = Database.Select("Select * From Dqr_Setting");
+                System.Data.DataTable dt = Database.Select("Select * From Dqr_Setting");
                 // If no row matches, the "NULL" sentinel is kept. After lowercasing it becomes
                 // "null", and the check mark is set only if that equals autoStartActiveID.
                 string registerStatus = "NULL";
@@ -209,7 +208,7 @@ namespace QrDisplayAndroidFileTray
                 {
                     try
                     {
-                        if (dt.Rows[i][GlobalStatic.propertyNameName].ToString().Trim().ToLower() == GlobalStatic.propertyNameAutoStart.ToString().Trim().ToLower())
+                        if (dt.Rows[i][GlobalStatic.propertyNameName].ToString().Trim().ToLower() == GlobalStatic.propertyNameAutoStart.Trim().ToLower())
                         {
                             registerStatus = dt.Rows[i][GlobalStatic.propertyNameValue].ToString().Trim();
                         }
@@ -221,7 +220,7 @@ namespace QrDisplayAndroidFileTray
                 }
                 // The stored value is lowercased before the comparison, so autoStartActiveID
                 // matches only in its lowercase form.
-                if (registerStatus.ToString().Trim().ToLower() == GlobalStatic.autoStartActiveID)
+                if (registerStatus.Trim().ToLower() == GlobalStatic.autoStartActiveID)
                 {
                     autoStartMenuItem.Checked = true;
                 }
@@ -310,14 +309,13 @@ namespace QrDisplayAndroidFileTray
             }
             try
             {
-                System.Data.DataTable dt = new DataTable();
-                dt = Database.Select("Select * From Dqr_Setting");
+                System.Data.DataTable dt = Database.Select("Select * From Dqr_Setting");
                 string registerStatus = "NULL";
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     try
                     {
-                        if (dt.Rows[i][GlobalStatic.propertyNameName].ToString().Trim().ToLower() == GlobalStatic.propertyNameAutoStart.ToString().Trim().ToLower())
+                        if (dt.Rows[i][GlobalStatic.propertyNameName].ToString().Trim().ToLower() == GlobalStatic.propertyNameAutoStart.Trim().ToLower())
                         {
                             registerStatus = dt.Rows[i][GlobalStatic.propertyNameValue].ToString().Trim();
                         }
@@ -327,7 +325,7 @@ namespace QrDisplayAndroidFileTray
 
                     }
                 }
-                if (registerStatus.ToString().Trim().ToLower() == GlobalStatic.autoStartActiveID)
+                if (registerStatus.Trim().ToLower() == GlobalStatic.autoStartActiveID)
                 {
                     autoStartMenuItem.Checked = true;
                 }
@@ -373,7 +371,6 @@ namespace QrDisplayAndroidFileTray
                     // Set1 runs before the context menu appears, so it reflects the current
                     // listener state.
                     Set1();
-                    NotifyIcon nic = (NotifyIcon)sender;
                 }
             }
             catch (Exception ex)
